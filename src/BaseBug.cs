@@ -189,6 +189,8 @@ namespace Bugs
         public virtual void Attach()
         {
             attached = true;
+            // Restart the timer so time counted while seeking does not deal damage at once.
+            ResetMovement();
         }
 
         public virtual void Detach()
