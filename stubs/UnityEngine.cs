@@ -182,7 +182,7 @@ public static class Loop
         touching.Clear();
     }
 
-    // Start once on each new behaviour, Update on each, the contacts just begun, then what was destroyed goes.
+    // Start on new behaviours, Update on all, then new contacts, then the destroyed are removed.
     public static void Play(float seconds)
     {
         Time.deltaTime = seconds;
@@ -229,11 +229,14 @@ public static class Loop
     // Finds the method even when private and declared in a base class, as Unity does.
     private static void Send(MonoBehaviour behaviour, string message, params object[] arguments)
     {
-        var type = behaviour.GetType();
-        while (type.BaseType != null && type.GetMethod(message, Public | NonPublic | Instance | DeclaredOnly) == null)
+        for (var type = behaviour.GetType(); type != null; type = type.BaseType)
         {
-            type = type.BaseType;
+            var method = type.GetMethod(message, Public | NonPublic | Instance | DeclaredOnly);
+            if (method != null)
+            {
+                method.Invoke(behaviour, DoNotWrapExceptions, null, arguments, null);
+                return;
+            }
         }
-        type.GetMethod(message, Public | NonPublic | Instance)?.Invoke(behaviour, DoNotWrapExceptions, null, arguments, null);
     }
 }
