@@ -43,7 +43,8 @@ namespace Bugs
             }
             else
             {
-                var rot = GetDirection();
+                // Picks a new target first when the last one has died.
+                GetDirection();
                 
                 Vector2 dirToTarget = CurrentTarget.transform.position - transform.position;
                 Vector2 currentrot = transform.up;
@@ -57,8 +58,7 @@ namespace Bugs
                 // degree turn, so turning slows as the heading nears the target.
                 this.transform.Rotate(Vector3.forward, -angle*.02f);
 
-                var velocity = transform.position + transform.up*speed*Time.deltaTime;
-                transform.position = velocity;
+                transform.position += transform.up*speed*Time.deltaTime;
             }
         }
 
