@@ -24,7 +24,7 @@ namespace Bugs
         {
             base.Start();
             SelectNewTarget();
-            ResetMovement();
+            ResetTimer();
         }
 
         public Rigidbody2D thisbody;
@@ -107,7 +107,7 @@ namespace Bugs
         }
 
         private float time = 0;
-        private void ResetMovement()
+        private void ResetTimer()
         {
             time = 0;
         }
@@ -190,7 +190,7 @@ namespace Bugs
         {
             attached = true;
             // Restart the timer so time counted while seeking does not deal damage at once.
-            ResetMovement();
+            ResetTimer();
         }
 
         public virtual void Detach()
@@ -199,7 +199,7 @@ namespace Bugs
             attachedTo = null;
             offset = Vector3.zero;
             // Restart the timer so time counted while attached does not carry over.
-            ResetMovement();
+            ResetTimer();
         }
 
         public override int GetMaxHealth()
