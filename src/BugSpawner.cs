@@ -70,7 +70,7 @@ namespace Bugs {
 					Quaternion.Euler(new Vector3(0, 0, line.RandomDirection(random))));
 				// The bug calls Despawn when squashed, which frees one slot under spawnLimit;
 				// spawnCount must rise here exactly once per drop to stay matched.
-				newBug.GetComponent<Bug>().Smashed(new Action(Despawn));
+				newBug.GetComponent<Bug>().Smashed(Despawn);
 				spawnCount++;
 			}
 		}
